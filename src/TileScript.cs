@@ -164,7 +164,7 @@ namespace SaveTheDragon
             switch (Random.Range(0, 1))
             {
                 case 0:
-                    anguloModify = rotacao90;
+                    anguloModify = gameObject.transform.rotation * rotacao90;
                     anguloRodadoFinal = anguloRodado + 90f;
                     switch (gameObject.tag)
                     {
