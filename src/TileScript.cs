@@ -155,6 +155,14 @@ namespace SaveTheDragon
 
         public void modifyTile()
         {
+            // A click while the tile still turns ends that quarter at once, so the next quarter
+            // starts from the angle its tag already shows.
+            if (anguloRodado < anguloRodadoFinal)
+            {
+                StopCoroutine("ModifyTile");
+                gameObject.transform.rotation = anguloModify;
+            }
+
             // This reads the quaternion's z component, not an angle in degrees, so the loop below
             // runs for roughly 90 degrees of accumulated steps.
             anguloRodado = gameObject.transform.rotation.z;

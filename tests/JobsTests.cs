@@ -309,6 +309,12 @@ public class JobsTests
 			Assert.Equal (tag, Tag (0, 3));
 			Assert.Equal (tag, Seta (seta));
 		}
+		Clicar (seta);
+		PlayerLoop.Run (0.3f);
+		Clicar (seta);
+		PlayerLoop.Run (1.2f);
+		Assert.Equal ("tileRight", Tag (0, 3));
+		Assert.Equal ("tileRight", Seta (seta));
 		heroi.Move ();
 		PlayerLoop.Run (0.1f);
 		Clicar (Tile (0, 1));

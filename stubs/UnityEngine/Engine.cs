@@ -85,8 +85,9 @@ namespace UnityEngine
 		internal bool iniciado;
 
 		// Runs at once to the first yield; the player loop goes on with it.
-		public void StartCoroutine (string metodo) => StartCoroutine ((IEnumerator) Chamar (metodo));
+		public void StartCoroutine (string metodo) => PlayerLoop.Continuar (new PlayerLoop.Rotina { dono = this, metodo = metodo, passos = (IEnumerator) Chamar (metodo) });
 		public void StartCoroutine (IEnumerator passos) => PlayerLoop.Continuar (new PlayerLoop.Rotina { dono = this, passos = passos });
+		public void StopCoroutine (string metodo) => PlayerLoop.rotinas.RemoveAll (r => r.dono == this && r.metodo == metodo);
 		public void Invoke (string metodo, float segundos) => PlayerLoop.invocacoes.Add ((this, metodo, Time.time + segundos));
 	}
 
@@ -177,6 +178,7 @@ namespace UnityEngine
 		internal class Rotina
 		{
 			internal MonoBehaviour dono;
+			internal string metodo;
 			internal IEnumerator passos;
 			internal int frame;
 			internal float ate;
@@ -185,7 +187,7 @@ namespace UnityEngine
 		internal static List<GameObject> cena = new List<GameObject> ();
 		internal static List<Object> aDestruir = new List<Object> ();
 		internal static List<(MonoBehaviour dono, string metodo, float quando)> invocacoes = new List<(MonoBehaviour, string, float)> ();
-		static List<Rotina> rotinas = new List<Rotina> ();
+		internal static List<Rotina> rotinas = new List<Rotina> ();
 		static int frames;
 
 		// An empty scene but for the main camera that every new scene has.
