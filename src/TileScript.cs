@@ -66,7 +66,7 @@ namespace SaveTheDragon
             float anguloRodado = gameObject.transform.eulerAngles.z;
             // The int overload excludes the upper bound, so this yields 1, 2 or 3 quarter turns
             // and never zero.
-            float numero123 = Random.Range(1, 4);
+            int numero123 = Random.Range(1, 4);
             float anguloARodar = numero123 * 90f;
             float anguloFinal = (anguloRodado + anguloARodar) % 360f;
 
@@ -85,7 +85,7 @@ namespace SaveTheDragon
             switch (gameObject.tag)
             {
                 case "tileRight":
-                    switch ((int)numero123)
+                    switch (numero123)
                     {
                         case 1:
                             gameObject.tag = "tileUp";
@@ -102,7 +102,7 @@ namespace SaveTheDragon
                     break;
 
                 case "tileUp":
-                    switch ((int)numero123)
+                    switch (numero123)
                     {
                         case 1:
                             gameObject.tag = "tileLeft";
@@ -119,7 +119,7 @@ namespace SaveTheDragon
                     break;
 
                 case "tileLeft":
-                    switch ((int)numero123)
+                    switch (numero123)
                     {
                         case 1:
                             gameObject.tag = "tileDown";
@@ -134,7 +134,7 @@ namespace SaveTheDragon
                     break;
 
                 case "tileDown":
-                    switch ((int)numero123)
+                    switch (numero123)
                     {
                         case 1:
                             gameObject.tag = "tileRight";
