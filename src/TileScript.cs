@@ -57,18 +57,18 @@ namespace SaveTheDragon
         private IEnumerator rodarTileCoroutine()
         {
             // Verificar se estava fixo
-            Vector2 posicaoInicial = GameManager.instance.getNearestIndex(gameObject.transform.position);
+            Vector2 indice = GameManager.instance.getNearestIndex(gameObject.transform.position);
             // The fixed state is read before this cell is marked fixed, so it can be restored once
             // the spin ends.
-            bool fixo = GameManager.instance.isFixoAtPosition(posicaoInicial);
-            GameManager.instance.setFixoAtPosition(posicaoInicial);
+            bool fixo = GameManager.instance.isFixoAtPosition(indice);
+            GameManager.instance.setFixoAtPosition(indice);
 
-            float anguloRodado = gameObject.transform.eulerAngles.z;
+            float anguloInicial = gameObject.transform.eulerAngles.z;
             // The int overload excludes the upper bound, so this yields 1, 2 or 3 quarter turns
             // and never zero.
             int numero123 = Random.Range(1, 4);
             float anguloARodar = numero123 * 90f;
-            float anguloFinal = (anguloRodado + anguloARodar) % 360f;
+            float anguloFinal = (anguloInicial + anguloARodar) % 360f;
 
             // Compares Euler z, which Unity keeps in 0..360; when the target wraps past 360 (e.g.
             // 270 + 180 gives 90), the z already exceeds it, so no animation runs and the snap
@@ -150,7 +150,7 @@ namespace SaveTheDragon
             }
             // Reverter
             if (!fixo)
-                GameManager.instance.setLivreAtPosition(posicaoInicial);
+                GameManager.instance.setLivreAtPosition(indice);
         }
 
         public void modifyTile()
