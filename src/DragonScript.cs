@@ -261,8 +261,8 @@ namespace SaveTheDragon
 									// is swapped into posicao. The hero jumps there at once and
 									// then continues from the new tile in the same frame.
 									Vector2 destino1 = GameManager.instance.findTeleport (2);
-									posicao.x = (int)destino1.y;
-									posicao.y = (int)destino1.x;
+									posicao.x = destino1.y;
+									posicao.y = destino1.x;
 									destino = GameManager.instance.getBoardCoordenadasAtPosition ((int)posicao.y, (int)posicao.x);
 									destino.z = gameObject.transform.position.z;
 									gameObject.transform.position = destino;
@@ -270,8 +270,8 @@ namespace SaveTheDragon
 									break;
 								case "tileTeleport2":
 									Vector2 destino2 = GameManager.instance.findTeleport (1);
-									posicao.x = (int)destino2.y;
-									posicao.y = (int)destino2.x;
+									posicao.x = destino2.y;
+									posicao.y = destino2.x;
 									destino = GameManager.instance.getBoardCoordenadasAtPosition ((int)posicao.y, (int)posicao.x);
 									destino.z = gameObject.transform.position.z;
 									gameObject.transform.position = destino;
